@@ -81,7 +81,7 @@ public class FileChooser : MonoBehaviour {
 			transform.SetAsLastSibling ();
 
 			modalDialog.Show(UpdateList);
-			LANVATOExtensions.LANVATO.Default.UpdateObject(this);
+			NLTExtensions.NLT.Default.UpdateObject(this);
 		});
 	}
 

@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 
-using Extensions = LANVATOExtensions.Extensions;
-using LANVATO = LANVATOExtensions.LANVATO;
+using Extensions = NLTExtensions.Extensions;
+using LANVATO = NLTExtensions.NLT;
 
 public class InputBox : MonoBehaviour {
 	private static InputBox singleInstance = null;

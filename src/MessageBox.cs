@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 
-using Extensions = LANVATOExtensions.Extensions;
-using LANVATO = LANVATOExtensions.LANVATO;
+using Extensions = NLTExtensions.Extensions;
+using LANVATO = NLTExtensions.NLT;
 
 public class MessageBox : MonoBehaviour {
 	private static MessageBox singleInstance = null;
