@@ -50,7 +50,7 @@ public static class Program
         }
     }
 
-    static void Run(string line)
+    public static void Run(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         string rest = words.Length > 1 ? line.Substring(line.IndexOf(' ') + 1).Trim() : "";
@@ -72,7 +72,7 @@ public static class Program
                 case "mouse": EngineHost.MousePosition = new Vector3(Number(words[1]), Number(words[2]), 0); break;
                 case "scroll": EngineHost.Scroll(Number(rest)); break;
                 case "wait": waitUntil = clock.Elapsed.TotalSeconds + Number(rest); break;
-                case "show": Show(); break;
+                case "show": Console.Write(ScreenText()); break;
                 case "quit": EngineHost.RequestQuit(); break;
                 default: Console.WriteLine(Usage); break;
             }
@@ -181,9 +181,10 @@ public static class Program
     /// The screen: the scene's name, then every visible button, toggle, input field and text (a
     /// button's or toggle's own label is shown with it), one a line.
     /// </summary>
-    static void Show()
+    public static string ScreenText()
     {
-        Console.WriteLine("scene: " + EngineHost.ActiveSceneName);
+        var screen = new System.Text.StringBuilder();
+        screen.AppendLine("scene: " + EngineHost.ActiveSceneName);
         foreach (GameObject go in EngineHost.SceneObjects.Where(Visible))
         {
             var button = go.GetComponent<Button>();
@@ -192,14 +193,15 @@ public static class Program
             var text = go.GetComponent<Text>();
             Transform parent = go.transform.parent;
             if (button != null)
-                Console.WriteLine("button " + go.name + Label(go) + (button.interactable && !Blocked(go) ? "" : " (disabled)"));
+                screen.AppendLine("button " + go.name + Label(go) + (button.interactable && !Blocked(go) ? "" : " (disabled)"));
             else if (toggle != null)
-                Console.WriteLine("toggle " + go.name + Label(go) + ": " + (toggle.isOn ? "on" : "off"));
+                screen.AppendLine("toggle " + go.name + Label(go) + ": " + (toggle.isOn ? "on" : "off"));
             else if (field != null)
-                Console.WriteLine("input " + go.name + ": " + field.text);
+                screen.AppendLine("input " + go.name + ": " + field.text);
             else if (text != null && text.text != "" && !(parent != null && (parent.GetComponent<Button>() != null || parent.GetComponent<Toggle>() != null)))
-                Console.WriteLine("text: " + text.text.Replace("\n", "\\n"));
+                screen.AppendLine("text: " + text.text.Replace("\n", "\\n"));
         }
+        return screen.ToString();
     }
 
     /// <summary>
