@@ -33,7 +33,7 @@ public class CountdownText : MonoBehaviour {
     private void Update() {
         float seconds = RemainingSeconds;
         // Minutes are floored and the rest is shown as seconds, e.g. 125 shows "02:05".
-        text.text = string.Format("{0:00}:{1:00}", Mathf.Floor(seconds / 60), seconds % 60);
+        text.text = string.Format("{0:00}:{1:00}", Mathf.Floor(seconds / 60), Mathf.Floor(seconds % 60));
     }
 
     /// <summary>
