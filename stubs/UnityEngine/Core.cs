@@ -35,7 +35,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Copy(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)EngineHost.Copy(original, parent); }
         public static void Destroy(Object obj) { EngineHost.DestroyLater(obj); }
-        public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target) { EngineHost.Keep(target); }
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return EngineHost.Find(type); }
@@ -63,7 +62,6 @@ namespace UnityEngine
 
         public Transform transform { get { return ownTransform; } }
         public GameObject gameObject { get { return this; } }
-        public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy); } }
 
         public void SetActive(bool value)
@@ -157,8 +155,6 @@ namespace UnityEngine
         [NoCopy] internal bool awoken, onEnabled, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartRoutine(this, routine); }
-        public void StopAllCoroutines() { EngineHost.StopRoutines(this); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
     }
 
     public class Transform : Component, IEnumerable
@@ -167,9 +163,7 @@ namespace UnityEngine
         internal List<Transform> children = new List<Transform>();
         Vector3 local;
         public Vector3 eulerAngles;
-        public Vector3 localScale = new Vector3(1, 1, 1);
 
-        public Vector3 localPosition { get { return local; } set { local = value; } }
 
         public Vector3 position
         {
@@ -196,20 +190,12 @@ namespace UnityEngine
             EngineHost.SyncTree(gameObject);
         }
 
-        public int GetSiblingIndex() { return parentTransform is null ? 0 : parentTransform.children.IndexOf(this); }
 
         public void SetAsLastSibling()
         {
             if (parentTransform is null) return;
             parentTransform.children.Remove(this);
             parentTransform.children.Add(this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            if (parentTransform is null) return;
-            parentTransform.children.Remove(this);
-            parentTransform.children.Insert(0, this);
         }
 
         public void Translate(Vector3 translation) { position = position + translation; }
@@ -248,7 +234,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { EngineHost.Print(message == null ? "Null" : message.ToString()); }
-        public static void LogWarning(object message) { EngineHost.Print("Warning: " + message); }
         public static void LogError(object message) { EngineHost.Print("Error: " + message); }
     }
 

@@ -29,7 +29,6 @@ namespace UnityEngine
         internal static int ActiveSceneIndex { get { return activeScene; } }
 
         public static void RegisterScene(string name, Action build) { scenes.Add(new KeyValuePair<string, Action>(name, build)); }
-        public static void ClearScenes() { scenes.Clear(); }
 
         public static void Reset()
         {
@@ -92,7 +91,6 @@ namespace UnityEngine
             return false;
         }
 
-        public static void RunFor(float seconds) { RunUntil(() => false, seconds); }
 
         public static void Press(KeyCode key) { Input.pressed.Add(key); }
         public static void Hold(KeyCode key) { Input.holding.Add(key); }

@@ -33,16 +33,14 @@ namespace UnityEngine
     public static class Input
     {
         internal static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>(), holding = new HashSet<KeyCode>(), releasing = new HashSet<KeyCode>();
-        static HashSet<KeyCode> tapped = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static HashSet<KeyCode> tapped = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         internal static Vector2 scroll;
 
         public static Vector3 mousePosition { get; internal set; }
         public static Vector2 mouseScrollDelta { get; private set; }
         public static bool anyKey { get { return held.Count > 0 || tapped.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
         public static bool GetKey(KeyCode key) { return held.Contains(key) || tapped.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
         public static float GetAxis(string axisName)
         {
@@ -54,7 +52,6 @@ namespace UnityEngine
         // Start of a frame: keys given with Press are down for this frame only; Hold keeps a key down until Release.
         internal static void NextFrame()
         {
-            up = new HashSet<KeyCode>(releasing.Concat(tapped.Where(k => !held.Contains(k) && !holding.Contains(k))));
             held.ExceptWith(releasing);
             down = new HashSet<KeyCode>(pressed.Concat(holding.Where(k => !held.Contains(k))));
             held.UnionWith(holding);
@@ -69,7 +66,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             pressed.Clear(); holding.Clear(); releasing.Clear();
-            tapped.Clear(); held.Clear(); down.Clear(); up.Clear();
+            tapped.Clear(); held.Clear(); down.Clear();
             scroll = mouseScrollDelta = Vector2.zero;
             mousePosition = Vector3.zero;
         }
@@ -225,13 +222,10 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
 
         static void Set(string key, object value)

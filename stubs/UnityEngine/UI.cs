@@ -41,7 +41,6 @@ namespace UnityEngine.Events
         // A list field, so that each copy made by Instantiate gets its own listeners.
         protected List<Delegate> listeners = new List<Delegate>();
 
-        public void RemoveAllListeners() { listeners.Clear(); }
     }
 
     public class UnityEvent : UnityEventBase
@@ -116,9 +115,6 @@ namespace UnityEngine.EventSystems
         public List<Entry> triggers = new List<Entry>();
 
         public void OnPointerDown(BaseEventData eventData) { Run(EventTriggerType.PointerDown, eventData); }
-        public void OnPointerEnter(BaseEventData eventData) { Run(EventTriggerType.PointerEnter, eventData); }
-        public void OnPointerExit(BaseEventData eventData) { Run(EventTriggerType.PointerExit, eventData); }
-        public void OnPointerClick(BaseEventData eventData) { Run(EventTriggerType.PointerClick, eventData); }
 
         void Run(EventTriggerType id, BaseEventData eventData)
         {
@@ -182,7 +178,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void SetIsOnWithoutNotify(bool value) { on = value; }
     }
 
     public class InputField : Selectable
@@ -191,18 +186,10 @@ namespace UnityEngine.UI
 
         /// <summary>Focuses the field: it becomes the selected object.</summary>
         public void ActivateInputField() { Select(); }
-
-        public void DeactivateInputField()
-        {
-            if (EventSystem.current.currentSelectedGameObject == gameObject) EventSystem.current.SetSelectedGameObject(null);
-        }
-
-        public bool isFocused => EventSystem.current.currentSelectedGameObject == gameObject && isActiveAndEnabled;
     }
 
     public class GridLayoutGroup : MonoBehaviour
     {
-        public Vector2 cellSize = new Vector2(100, 100);
     }
 }
 
