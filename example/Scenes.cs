@@ -108,12 +108,7 @@ public static class Scenes
 
     static void SetupBoard()
     {
-        Services();
-        Transform ui = Dialogs(null);
-        var scene = Add<SetupBoardScene>("SetupBoardScene", null);
-        Sounds(scene);
-        Diamond(scene.GetComponent<Diamond>());
-        SoldierViews(scene.GetComponent<SoldierViewCreator>());
+        var scene = BoardScene<SetupBoardScene>(out Transform ui);
         scene.boardView = Board();
         scene.colorCorrection = MainCamera();
         scene.soldierInfo = SoldierInfo(ui);
@@ -146,18 +141,28 @@ public static class Scenes
 
     static void Game()
     {
-        Services();
-        Transform ui = Dialogs(null);
-        var scene = Add<GameScene>("GameScene", null);
-        Sounds(scene);
-        Diamond(scene.GetComponent<Diamond>());
-        SoldierViews(scene.GetComponent<SoldierViewCreator>());
+        var scene = BoardScene<GameScene>(out Transform ui);
         scene.boardView = Board();
         scene.colorCorrection = MainCamera();
         scene.soldierInfo = SoldierInfo(ui);
         scene.minimap = Minimap(ui, false);
         scene.optionsMenu = OptionsMenu(ui);
         scene.turnText = Label("Turn", ui, "");
+    }
+
+    /// <summary>
+    /// What the two board scenes share: the services, the dialogs, and the scene's script with its
+    /// diamond, soldier views and sounds.
+    /// </summary>
+    static T BoardScene<T>(out Transform ui) where T : MonoBehaviour
+    {
+        Services();
+        ui = Dialogs(null);
+        var scene = Add<T>(typeof(T).Name, null);
+        Sounds(scene);
+        Diamond(scene.GetComponent<Diamond>());
+        SoldierViews(scene.GetComponent<SoldierViewCreator>());
+        return scene;
     }
 
     // ---- the Testing scenes ----
