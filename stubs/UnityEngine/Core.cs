@@ -242,7 +242,6 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1;
-        public static float unscaledTime { get; internal set; }
         public static float timeSinceLevelLoad { get { return time - EngineHost.levelLoadTime; } }
         public static int frameCount { get; internal set; }
     }

@@ -37,7 +37,7 @@ namespace UnityEngine
             routines.Clear();
             pendingDestroy.Clear();
             Input.Clear();
-            Time.time = Time.deltaTime = Time.unscaledTime = levelLoadTime = 0;
+            Time.time = Time.deltaTime = levelLoadTime = 0;
             Time.timeScale = 1;
             Time.frameCount = 0;
             HasQuit = false;
@@ -49,7 +49,6 @@ namespace UnityEngine
         public static void Step(float deltaTime = 1 / 60f)
         {
             Time.frameCount++;
-            Time.unscaledTime += deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
             Input.NextFrame();
@@ -90,7 +89,6 @@ namespace UnityEngine
             }
             return false;
         }
-
 
         public static void Press(KeyCode key) { Input.pressed.Add(key); }
         public static void Hold(KeyCode key) { Input.holding.Add(key); }
