@@ -19,7 +19,7 @@ public class ModelTests
             new GenericSoldier(6), new GenericSoldier(7), new GenericSoldier(8), new GenericSoldier(9) };
     }
 
-    static Game NewGame(bool rotated = false)
+    internal static Game NewGame(bool rotated = false)
     {
         var player = new Player(Set());
         return new Game(rotated, player, Player.CreateOpponentFor(player), new Board(10), null);

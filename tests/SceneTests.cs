@@ -44,11 +44,7 @@ public class SceneTests
     // A game built as TestingBoardScene builds its own, for SetupBoardScene without the server.
     static void LoadSetupBoard()
     {
-        var player = new Player(new List<Soldier> {
-            new Orb(), new Bomb(), new Bomb(), new Bomb(), new Wizard(), new BombDefuser(), new BombDefuser(),
-            new Tiger(), new Hawk(), new GenericSoldier(2), new GenericSoldier(4), new GenericSoldier(5),
-            new GenericSoldier(6), new GenericSoldier(7), new GenericSoldier(8), new GenericSoldier(9) });
-        SetupBoardScene.Load(new Game(false, player, Player.CreateOpponentFor(player), new Board(10), null));
+        SetupBoardScene.Load(ModelTests.NewGame());
         Play.Do("click Options");
     }
 
