@@ -238,7 +238,7 @@ public class OnlineTests
         Assert.False(Play.Shows("<i>Orb</i>"));
         Play.Do("hover 9 5");
         Assert.False(Play.Shows("<i>Soldier 9</i>"));
-        Assert.True(Play.Shows("Wizards of Lezama"));
+        Assert.True(Play.Shows("Early alpha"));
     }
 
     [Fact]
@@ -251,7 +251,7 @@ public class OnlineTests
 
         Play.Do("click Options", "toggle ShowMinimap off", "toggle ShowHints off");
         Assert.Equal(0, Play.Find<Minimap>().GetComponentInParent<CanvasGroup>().alpha);
-        Assert.False(Play.Shows("Wizards of Lezama"));
+        Assert.False(Play.Shows("Early alpha"));
     }
 
     [Fact]
