@@ -108,8 +108,8 @@ public class ChallengeReceivedDialog : MonoBehaviour
             }
         });
         
-        // Every received challenge is rejected right after accepting, including the accepted one.
-        user.ChallengesReceived.ForEach(c =>
+        // Every other pending challenge is rejected right after accepting.
+        user.ChallengesReceived.FindAll(c => c != challenge && c.IsPending).ForEach(c =>
             user.Reject(c));
     }
     
