@@ -318,14 +318,14 @@ public class SetupBoardScene : MonoBehaviour
 		AudioManager.Current.FX.PlayOneShot(battleHorn);
 		
 		var message = "Time is up! The game will begin now.".Translated();
-		// The scene may load from either the dialog callback or the one-second timer, whichever
-		// comes first; both paths call GameScene.Load.
+		// The scene loads from either the dialog callback or the one-second timer, whichever
+		// comes first; the timer does nothing once this scene has gone.
 		MessageBox.Inform(message, () => {
 			GameScene.Load(currentGame);
 		});
 
 		Future.Schedule(() => {
-			GameScene.Load(currentGame);
+			if (this) GameScene.Load(currentGame);
 		}, 1);
 	}
     

@@ -298,13 +298,22 @@ public class OnlineTests
     [Fact]
     public void CountdownSubmitsByItselfAndBackSurrendersToTheOpponent()
     {
-        var (_, bobGame) = Begin();
-        for (int i = 0; i < 239; i++)
-            EngineHost.Step(0.5f);
-        Assert.False(Play.Shows("Time is up!"));
-        EngineHost.Step(1);
-        Assert.True(Play.Shows("Time is up! The game will begin now."));
-        Assert.True(Play.Until(() => Play.Shows("scene: GameScene")));
+        Game bobGame = null;
+        // GameScene loads once, from the timer or from the time-up message answered at once.
+        foreach (bool answered in new[] { true, false })
+        {
+            (_, bobGame) = Begin();
+            for (int i = 0; i < 239; i++)
+                EngineHost.Step(0.5f);
+            Assert.False(Play.Shows("Time is up!"));
+            EngineHost.Step(1);
+            Assert.True(Play.Shows("Time is up! The game will begin now."));
+            if (answered)
+                Play.Do("click Yes");
+            Assert.True(Play.Until(() => Play.Shows("scene: GameScene")));
+            Play.Frames(90);
+            Assert.Single(Play.Printed, line => line.StartsWith("[sound] Music plays gameSong"));
+        }
         Presets.Startup(bobGame);
         bobGame.Ready();
         Assert.True(Play.Until(() => At(bobGame, bobGame.Opponent.Soldiers[0]) != null));
