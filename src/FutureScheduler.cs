@@ -30,9 +30,9 @@ public class FutureScheduler : MonoBehaviour {
 
 		float now = Time.time;
 
-		// Every due future runs before the sweep below, so an action scheduled from inside a
-		// future lands in the list while ForEach is walking it.
-		futures.ForEach (f => f.Execute (now));
+		// Every due future runs before the sweep below; a copy is walked, so an action scheduled
+		// from inside a future waits for a later frame.
+		new List<Future> (futures).ForEach (f => f.Execute (now));
 		futures.RemoveAll (f => f.HasBeenExecuted);
 	}
 

@@ -1,7 +1,14 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
 using CYLERIX;
+using FutureExtensions;
+using HttpExtensions;
+using MessageQueueExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -278,6 +285,11 @@ public class OnlineTests
     public void ReadySoundsTheHornAndBothBoardsGetTheFormationsFacingEachOther()
     {
         var (_, bobGame) = Begin();
+        // An action scheduled from inside another runs on a later frame and breaks nothing.
+        bool chained = false;
+        Future.Schedule(() => Future.Schedule(() => chained = true, 0), 0);
+        Play.Frames(2);
+        Assert.True(chained && !Play.Logged("Error:"));
         Play.Do("click Ready");
         Assert.True(Play.Logged("[sound] FX plays battleHorn once"));
         Assert.True(Play.Shows("scene: SetupBoardScene"));
