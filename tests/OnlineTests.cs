@@ -99,6 +99,50 @@ public class OnlineTests
         Assert.True(Play.Until(() => Play.Shows("scene: TitleScreenScene")));
     }
 
+    /// <summary>
+    /// Serves host.txt's address in place of the server stand-in, holding each request until the
+    /// test answers it.
+    /// </summary>
+    static List<HttpListenerContext> Hold(HttpListener listener)
+    {
+        var held = new List<HttpListenerContext>();
+        listener.Prefixes.Add(GlobalConfig.HOST + "/");
+        listener.Start();
+        new Thread(() => {
+            try { while (true) { var context = listener.GetContext(); lock (held) held.Add(context); } }
+            catch (Exception) { }
+        }) { IsBackground = true }.Start();
+        return held;
+    }
+
+    static void Answer(HttpListenerContext context, string text, string cookie = null)
+    {
+        if (cookie != null)
+            context.Response.AppendHeader("Set-Cookie", cookie);
+        byte[] bytes = Encoding.UTF8.GetBytes(text);
+        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+        context.Response.Close();
+    }
+
+    [Fact]
+    public void EveryCookieTheServerSetsGoesBackWhole()
+    {
+        Play.Start("StartScene");
+        using var listener = new HttpListener();
+        var held = Hold(listener);
+        foreach (string cookie in new[] { "sid=YWI=; Path=/", "lang=en", null })
+        {
+            bool done = false;
+            HTTP.GET(GlobalConfig.HOST).OnSuccess(text => done = true).Send();
+            Assert.True(Play.Until(() => { lock (held) return held.Count > 0; }));
+            var context = held[0];
+            held.Clear();
+            if (cookie == null)
+                Assert.Equal("sid=YWI=; lang=en", context.Request.Headers["Cookie"]);
+            Answer(context, "", cookie);
+            Assert.True(Play.Until(() => done));
+        }
+    }
     [Fact]
     public void QuitAsksThenLogsOutAndQuits()
     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using UnityEngine;
 
 namespace HttpExtensions {
@@ -22,7 +23,7 @@ public class HTTP : MonoBehaviour {
 	}
 
 	private Dictionary<string, string> cookies = new Dictionary<string, string>();
-	private Queue<Action> deferredActions = new Queue<Action>();
+	private ConcurrentQueue<Action> deferredActions = new ConcurrentQueue<Action>();
 
 	public virtual void Awake() {
 		if (singleInstance != null) {
@@ -36,8 +37,8 @@ public class HTTP : MonoBehaviour {
 	}
 
 	public void Update() {
-		while (deferredActions.Count > 0) {
-			Action action = deferredActions.Dequeue ();
+		Action action;
+		while (deferredActions.TryDequeue (out action)) {
 			if (action != null) action ();
 		}
 	}
@@ -59,9 +60,8 @@ public class HTTP : MonoBehaviour {
 		Dictionary<string, string> headers = new Dictionary<string, string> ();
 
 		foreach (KeyValuePair<string, string> cookie in cookies) {
-			// Each cookie overwrites the same "Cookie" key, so only the last stored cookie is ever
-			// sent.
-			headers ["Cookie"] = cookie.Key + "=" + cookie.Value;
+			// Every stored cookie goes in the one "Cookie" header, separated by "; ".
+			headers ["Cookie"] = (headers.ContainsKey ("Cookie") ? headers ["Cookie"] + "; " : "") + cookie.Key + "=" + cookie.Value;
 		}
 
 		return headers;
@@ -81,9 +81,9 @@ public class HTTP : MonoBehaviour {
 		}
 
 		foreach (string cookie in cookies) {
-			// Splitting on '=' and ';' keeps only the name and the first value. For example,
-			// "sid=abc; Path=/" stores sid -> "abc".
-			string[] parts = cookie.Split (new char[] {'=', ';'});
+			// The part before the first ';' is split at its first '=' into the name and the whole
+			// value. For example, "sid=abc=; Path=/" stores sid -> "abc=".
+			string[] parts = cookie.Split (';') [0].Split (new char[] {'='}, 2);
 
 			if (parts.Length < 2) {
 				continue;
