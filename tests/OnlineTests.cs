@@ -143,6 +143,24 @@ public class OnlineTests
             Assert.True(Play.Until(() => done));
         }
     }
+
+    [Fact]
+    public void AQueueStoppedAndStartedDuringAPollKeepsOnePollGoing()
+    {
+        Play.Start("StartScene");
+        using var listener = new HttpListener();
+        var held = Hold(listener);
+        var queue = new MessageQueue(GlobalConfig.HOST, 1);
+        queue.Start();
+        Assert.True(Play.Until(() => { lock (held) return held.Count == 1; }));
+        queue.Stop();
+        queue.Start();
+        Play.Frames(5);
+        Answer(held[0], "{\"envelopes\": []}");
+        Assert.False(Play.Until(() => { lock (held) return held.Count > 2; }, 1));
+        Assert.Equal(2, held.Count);
+    }
+
     [Fact]
     public void QuitAsksThenLogsOutAndQuits()
     {

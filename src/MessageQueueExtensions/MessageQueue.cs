@@ -53,6 +53,7 @@ public class MessageQueue {
 	private int retryLimit = 10;
 
 	private bool started = false;
+	private bool polling = false;
 
 	/// <summary>
 	/// lastIn starts at -1 so the first poll asks from -1 and accepts seq 0 and above. It is also
@@ -108,7 +109,8 @@ public class MessageQueue {
 
 		started = true;
 
-		GetMessages (0);
+		// A poll still in flight from before a Stop carries the loop on by itself.
+		if (!polling) GetMessages (0);
 		// An unfinished batch from before a Stop is resent on restart, so those messages are not
 		// lost.
 		if (pending != null) SendEnvelopes (pending, 0);
@@ -130,10 +132,12 @@ public class MessageQueue {
 			return;
 		}
 
+		polling = true;
 		HTTP.POST (GET_MESSAGES)
 			.AddParameter ("queue", id)
 			.AddParameter ("start", lastIn)
 			.OnSuccess ((response) => {
+				polling = false;
 				JSONClass json = SimpleJSON.JSON.Parse (response).AsObject;
 
 				JSONArray envelopes = json ["envelopes"].AsArray;
@@ -146,6 +150,7 @@ public class MessageQueue {
 				// long-poll loop.
 				GetMessages (0);
 			}).OnError ((err) => {
+				polling = false;
 				Debug.LogError (err.ToString ());
 				GetMessages (retry + 1);
 			}).Send ();
@@ -188,12 +193,12 @@ public class MessageQueue {
 	}
 
 	private void ReceiveResponse(string msg, int id) {
-		// A reply whose id has no registered callback is ignored. Entries are never removed from
-		// responses.
+		// A reply whose id has no registered callback is ignored. Each entry is removed once used.
 		if (!responses.ContainsKey (id)) {
 			return;
 		}
 		responses [id] (msg);
+		responses.Remove (id);
 	}
 
 	private void ReceiveMessage (string msg) {
