@@ -52,10 +52,12 @@ public class ChangeLanguageMenu : MonoBehaviour {
     }
     
     public void Show() {
+        StopAllCoroutines();
         StartCoroutine(ShowCanvasGroup());
     }
 
     public void Hide() {
+        StopAllCoroutines();
         StartCoroutine(HideCanvasGroup());
     }
     

@@ -32,10 +32,12 @@ public class CreditsDialog : MonoBehaviour {
     }
     
     public void Show() {
+        StopAllCoroutines();
         StartCoroutine(ShowCanvasGroup());
     }
 
     public void Hide() {
+        StopAllCoroutines();
         StartCoroutine(HideCanvasGroup());
     }
 

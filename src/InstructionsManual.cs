@@ -74,10 +74,12 @@ public class InstructionsManual : MonoBehaviour {
     }
 
     public void Close() {
+        StopAllCoroutines();
         StartCoroutine(HideCanvasGroup());
     }
 
     public void Show() {
+        StopAllCoroutines();
         StartCoroutine(ShowCanvasGroup());
     }
     

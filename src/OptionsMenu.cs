@@ -24,10 +24,12 @@ public class OptionsMenu : MonoBehaviour {
 	}
 
 	public void Show() {
+		StopAllCoroutines();
 		StartCoroutine(ShowCanvasGroup());
 	}
 
 	public void Hide() {
+		StopAllCoroutines();
 		StartCoroutine(HideCanvasGroup());
 	}
 

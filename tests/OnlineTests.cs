@@ -411,6 +411,14 @@ public class OnlineTests
         }
         Play.Do("click Close");
         Assert.False(Play.Shows("~ 1 ~"));
+
+        // Opened again while it fades out, it ends fully shown.
+        Play.Do("click HowToPlay");
+        Program.Run("click Close");
+        Play.Frames(1);
+        Program.Run("click HowToPlay");
+        Play.Frames(20);
+        Assert.Equal(1, Play.Find<InstructionsManual>().canvasGroup.alpha);
     }
 
     [Fact]

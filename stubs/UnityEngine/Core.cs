@@ -155,6 +155,7 @@ namespace UnityEngine
         [NoCopy] internal bool awoken, onEnabled, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartRoutine(this, routine); }
+        public void StopAllCoroutines() { EngineHost.StopRoutines(this); }
     }
 
     public class Transform : Component, IEnumerable
