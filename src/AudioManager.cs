@@ -63,7 +63,7 @@ public class AudioManager : MonoBehaviour
 		}
 		
 		/// <summary>
-		/// Same as PlayLoop: the clip always loops.
+		/// Plays the clip once; PlayLoop repeats it.
 		/// </summary>
 		public void Play(AudioClip clip)
 		{
@@ -71,7 +71,7 @@ public class AudioManager : MonoBehaviour
 			fading = false;
 			
 			audio.clip = clip;
-			audio.loop = true;
+			audio.loop = false;
 			audio.Play();
 		}
 		

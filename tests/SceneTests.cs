@@ -119,9 +119,10 @@ public class SceneTests
     {
         Play.Start("TestingAudioManager");
         Play.Do("click PlayMusic1", "click StopMusic", "click PlayMusic2", "click PlayFX1");
-        Assert.True(Play.Logged("[sound] Music plays music1 (loop)"));
+        // Play plays a clip once; the title's PlayLoop repeats its song.
+        Assert.Contains("[sound] Music plays music1", Play.Printed);
         Assert.True(Play.Logged("[sound] Music stops music1"));
-        Assert.True(Play.Logged("[sound] Music plays music2 (loop)"));
+        Assert.Contains("[sound] Music plays music2", Play.Printed);
         Assert.True(Play.Logged("[sound] FX plays fx1 once"));
         AudioManager.Player music = AudioManager.Current.Music;
         Play.Do("click FadeOutMusic");
