@@ -26,6 +26,7 @@ public class SelectableList : MonoBehaviour {
 
 	public void Remove(object item) {
 		list.Remove (item);
+		if (Equals (item, selectedItem)) selectedItem = null;
 	}
 
 	/// <summary>
@@ -38,6 +39,7 @@ public class SelectableList : MonoBehaviour {
 				var toggle = list.ButtonFor (selectedItem).GetComponentInChildren <Toggle> ();
 				if (toggle != null) {
 					toggle.Select ();
+					toggle.isOn = true;
 				}
 			}
 		}

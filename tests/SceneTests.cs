@@ -329,6 +329,10 @@ public class SceneTests
         Play.Do("pick Carlos Alberto Ruiz", "click Remove");
         Assert.False(Line("text: Carlos Alberto Ruiz"));
         Assert.True(Line("text: Johann Sebastian Bach"));
+        var list = Play.Find<SelectableList>();
+        Assert.Null(list.SelectedItem);
+        list.SelectedItem = "Johann Sebastian Bach";
+        Assert.True(list.list.ButtonFor("Johann Sebastian Bach").GetComponentInChildren<Toggle>().isOn);
         Play.Do("click Clear", "click Remove");
         Assert.Equal(new[] { "scene: TestingSelectableList", "button Add", "button Remove", "button Clear", "" },
             Program.ScreenText().Split(NL));
