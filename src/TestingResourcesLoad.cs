@@ -12,6 +12,7 @@ public class TestingResourcesLoad : MonoBehaviour {
 		string path = Application.dataPath + "/host.txt";
 		TextReader reader = new StreamReader (path);
 		Log (reader.ReadToEnd ());
+		reader.Close ();
 	}
 
 	private void Log (string text) {

@@ -143,6 +143,7 @@ namespace CYLERIX
 			}
 			if (moveHistory.Count > 0) {
 				history.Clear();
+				lastChangedSquares = null;
 				foreach (Move move in moveHistory) {
 					Apply(move.Rotated(board.Size, rotated));
 				}
