@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 
-using Extensions = NLTExtensions.Extensions;
-using LANVATO = NLTExtensions.NLT;
+using NLTExtensions;
 
 public class InputBox : MonoBehaviour {
 	private static InputBox singleInstance = null;
@@ -115,7 +114,7 @@ public class InputBox : MonoBehaviour {
 		transform.SetAsLastSibling ();
 		// Focus is given to the field after modalDialog finishes showing, so typing works at once.
 		modalDialog.Show (SelectInputField);
-		LANVATO.Default.UpdateObject (this);
+		NLT.Default.UpdateObject (this);
 	}
 
 	private void Hide(Action after) {

@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 
-using Extensions = NLTExtensions.Extensions;
-using LANVATO = NLTExtensions.NLT;
+using NLTExtensions;
 
 public class MessageBox : MonoBehaviour {
 	private static MessageBox singleInstance = null;
@@ -160,7 +159,7 @@ public class MessageBox : MonoBehaviour {
 		// Yes gets focus so that keyboard activation lands on it.
 		yes.Select ();
 		modalDialog.Show ();
-		LANVATO.Default.UpdateObject (this);
+		NLT.Default.UpdateObject (this);
 	}
 
 	private void Hide(Action after) {
