@@ -20,15 +20,15 @@ public class StartScene : MonoBehaviour
     
     private void Login()
     {
-        var name = "Enter your name:".Translated();        
+        var prompt = "Enter your name:".Translated();        
         // Null means the box was cancelled and returns to the title; blank input asks again.
-        InputBox.Ask(name, (IName) => {
-            if (IName == null) {
+        InputBox.Ask(prompt, (userName) => {
+            if (userName == null) {
                 TitleScreenScene.Load();
-            } else if (IName.Trim().Length == 0) {
+            } else if (userName.Trim().Length == 0) {
                 Login();
             } else {
-                CYLERIX.Client.Instance.Login(IName, () => {
+                CYLERIX.Client.Instance.Login(userName, () => {
                     LobbyScene.Load();
                 }, (err) => {
                     Notification.Show("Connection error: " + err, 5);

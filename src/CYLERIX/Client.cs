@@ -127,9 +127,9 @@ namespace CYLERIX {
 
                 case "gameBeginMessage": {
                     DateTime? timestamp = ParseTimestamp(json["timestamp"].Value);
-                    string userName_P1 = json["player1UserName"].Value;
-                    string userName_P2 = json["player2UserName"].Value;
-                    this.lobby.MessageReceived(new GameBeginMessage(timestamp, userName_P1, userName_P2));
+                    string player1UserName = json["player1UserName"].Value;
+                    string player2UserName = json["player2UserName"].Value;
+                    this.lobby.MessageReceived(new GameBeginMessage(timestamp, player1UserName, player2UserName));
                     break;
                 }
 
