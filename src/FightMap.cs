@@ -47,16 +47,16 @@ public class FightMap : MonoBehaviour, ISoldierVisitor<object> {
         }
     }
 
-    private void Win(Image sr) {
-        sr.color = winColor;
+    private void Win(Image image) {
+        image.color = winColor;
     }
 
-    private void Lose(Image sr) {
-        sr.color = loseColor;
+    private void Lose(Image image) {
+        image.color = loseColor;
     } 
 
-    private void Disable(Image sr) {
-        sr.color = disableColor;
+    private void Disable(Image image) {
+        image.color = disableColor;
     }
 
     private void LoseAll() {

@@ -5,20 +5,20 @@ public class KeepInsideBounds : MonoBehaviour {
     
     public Bounds bounds;
 
-    private Camera c;
-    private Transform t;
+    private Camera camera;
+    private Transform cameraTransform;
 
     // Use this for initialization
     private void Start() {
-        c = GetComponent<Camera>();
-        t = GetComponent<Transform>();
+        camera = GetComponent<Camera>();
+        cameraTransform = GetComponent<Transform>();
     }
     
     private void LateUpdate() {
         // Shrinks the orthographic size by 0.01 per pass, all within this frame, until the view
         // fits within the bounds' full size (twice the extents).
         while (Height > bounds.extents.y * 2 || Width > bounds.extents.x * 2) {
-            c.orthographicSize -= 0.01f;
+            camera.orthographicSize -= 0.01f;
         }
 
         // Once the view fits, only one side can be out, so the other edge is left alone.
@@ -42,36 +42,36 @@ public class KeepInsideBounds : MonoBehaviour {
     /// Left to -20 puts x at -15.
     /// </summary>
     private float Left {
-        get => c.ViewportToWorldPoint(Vector2.zero).x;
+        get => camera.ViewportToWorldPoint(Vector2.zero).x;
         set {
-            Vector3 position = t.position;
+            Vector3 position = cameraTransform.position;
             position.x = value + Width / 2;
             transform.position = position;
         }
     }
 
     private float Top {
-        get => c.ViewportToWorldPoint(Vector2.zero).y;
+        get => camera.ViewportToWorldPoint(Vector2.zero).y;
         set {
-            Vector3 position = t.position;
+            Vector3 position = cameraTransform.position;
             position.y = value + Height / 2;
             transform.position = position;
         }
     }
 
     private float Right {
-        get => c.ViewportToWorldPoint(Vector2.one).x;
+        get => camera.ViewportToWorldPoint(Vector2.one).x;
         set {
-            Vector3 position = t.position;
+            Vector3 position = cameraTransform.position;
             position.x = value - Width / 2;
             transform.position = position;
         }
     }
 
     private float Bottom {
-        get => c.ViewportToWorldPoint(Vector2.one).y;
+        get => camera.ViewportToWorldPoint(Vector2.one).y;
         set {
-            Vector3 position = t.position;
+            Vector3 position = cameraTransform.position;
             position.y = value - Height / 2;
             transform.position = position;
         }

@@ -5,11 +5,11 @@ using UnityEngine.UI;
 public class TestingFileSystem : MonoBehaviour {
 
 	public Text text;
-	private string p;
+	private string presetsPath;
 
 	void Start () {
 		// Update lists this folder every frame and creates it when it is missing.
-		p = Application.persistentDataPath + "/presets";
+		presetsPath = Application.persistentDataPath + "/presets";
 	}
 
 	public void OpenDialog() {
@@ -27,10 +27,10 @@ public class TestingFileSystem : MonoBehaviour {
 	/// Creates the folder if needed, then writes a single byte.
 	/// </summary>
 	void Save() {
-		if (!Directory.Exists (p)) {
-			Directory.CreateDirectory (p);
+		if (!Directory.Exists (presetsPath)) {
+			Directory.CreateDirectory (presetsPath);
 		}
-		FileStream fs = File.Create (p + "/prueba.txt");
+		FileStream fs = File.Create (presetsPath + "/prueba.txt");
 		fs.WriteByte (65 /* 'A' */);
 		fs.Flush ();
 		fs.Close ();
@@ -39,7 +39,7 @@ public class TestingFileSystem : MonoBehaviour {
 	void Update () {
 		// The text is rebuilt from scratch each frame so deleted files disappear.
 		text.text = string.Empty;
-		var pathInfo = new DirectoryInfo (p);
+		var pathInfo = new DirectoryInfo (presetsPath);
 		if (!pathInfo.Exists) {
 			pathInfo.Create ();
 		}

@@ -5,7 +5,7 @@ public class TestingSelectableList : MonoBehaviour {
 
 	public SelectableList selectableList;
 
-	private int c;
+	private int counter;
 
 	void Start () {
 		selectableList.Add ("Johann Sebastian Bach");
@@ -16,7 +16,7 @@ public class TestingSelectableList : MonoBehaviour {
 	public void Add () {
 		for (int i = 0; i < 100; i++) {
 			// Adds 100 numbered items, and the counter continues across presses.
-			selectableList.Add (c++);
+			selectableList.Add (counter++);
 		}
 	}
 

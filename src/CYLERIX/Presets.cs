@@ -338,10 +338,10 @@ namespace CYLERIX
 			Player player = game.Player;
 			Board board = game.Board;
 			board.Clear();
-			foreach (JSONNode botJ in boardA) {
-				var bot = botJ.AsObject;
-				int row = bot["row"].AsInt;
-				int column = bot["col"].AsInt;
+			foreach (JSONNode soldierNode in boardA) {
+				var soldierJ = soldierNode.AsObject;
+				int row = soldierJ["row"].AsInt;
+				int column = soldierJ["col"].AsInt;
 				// Entries are matched to soldiers by index; more entries than soldiers throws, and
 				// fewer leaves the rest off the board.
 				board.Put(player.Soldiers[i++], new Square(column, row));
