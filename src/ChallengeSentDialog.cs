@@ -120,8 +120,7 @@ public class ChallengeSentDialog : MonoBehaviour
                 }
             });
         } else {
-            var time = Time.time;
-            var seconds = time - challengeSentTime;
+            var seconds = Time.time - challengeSentTime;
             // Shows a countdown from 10 and then offers Cancel; seconds are rounded, so the text
             // reads 10 at first and 0 near the end.
             if (seconds > 10) {

@@ -153,8 +153,7 @@ public class SoldierInfo : MonoBehaviour {
 
 	private void UpdatePic() {
 		if (currentSoldier != null) {
-			Sprite soldierPic = picVisitor.Visit (currentSoldier);
-			pic.sprite = soldierPic;
+			pic.sprite = picVisitor.Visit (currentSoldier);
 		} else {
 			pic.sprite = noSoldier;
 		}
