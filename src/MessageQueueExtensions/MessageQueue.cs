@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using HttpExtensions;
+using NumberExtensions;
 using SimpleJSON;
 using UnityEngine;
 
@@ -168,8 +169,8 @@ public class MessageQueue {
 			
 			lastIn = seq;
 			
-			int? req = TryParse (env ["request"].Value);
-			int? res = TryParse (env ["response"].Value);
+			int? req = Integer.TryParse (env ["request"].Value);
+			int? res = Integer.TryParse (env ["response"].Value);
 			
 			string msg = env ["msg"].Value;
 			
@@ -203,14 +204,6 @@ public class MessageQueue {
 
 	private void ReceiveMessage (string msg) {
 		MessageReceived (msg);
-	}
-
-	private int? TryParse(string str) {
-		int i;
-		if (int.TryParse (str, out i)) {
-			return i;
-		}
-		return null;
 	}
 
 	public void SendMessage(string msg) {
